@@ -10,9 +10,9 @@ namespace UploaderConsole
     {
         static void Main(string[] args)
         {
-            string path_root = Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(Program)).CodeBase).Replace("file:\\", "");
+            string path_root = Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(Program)).CodeBase).Replace("file:\\", "").Replace("file:", "");
             //wenn das Programm von einem Netzlaufwerk gestartet wird, fehlt vorn das "\\" des UNC-Pfads -> das ergänzen wir
-            if (!path_root.Contains(":")) path_root = "\\\\" + path_root;
+            if (!path_root.Contains(":") && !path_root.StartsWith("/")) path_root = "\\\\" + path_root;
 
             String path = path_root + "\\uploadlog.txt";
             String path_exception = "";
