@@ -250,6 +250,7 @@ namespace UploaderConsole
 
             crypt.Helpers.AddToLog(path, "Übermittlungsdatei erstellt zur Zeit " + System.DateTime.Now.ToShortDateString() + " " + System.DateTime.Now.ToLongTimeString(), 0);
             crypt.Helpers.AddToLog(path, "Starte Übermittlung", 0);
+            fts.SaveDocument(crypt.Helpers.StringToByte(fullstring), "", dateiname);
 
             crypt.Helpers.AddToLog(path, "Ende erreicht: " + System.DateTime.Now.ToShortDateString() + " " + System.DateTime.Now.ToLongTimeString(), 0);
 
