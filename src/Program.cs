@@ -100,7 +100,11 @@ namespace UploaderConsole
             dateiname = Path.GetFileName(dateiname);
 
             string[] alleZeilen = fullstring.Split(new string[] { "\r\n" }, StringSplitOptions.None);
-            if (alleZeilen.Length < 8) crypt.Helpers.AddToLog(path, "Die angegebene Datei hat zu wenig Zeilen. Es wurden " + alleZeilen.Length + " Zeilen erkannt, wobei mindestens 8 Zeilen erforderlich sind (Zeilen 8 bis x: Datensatz)", 4);
+            if (alleZeilen.Length < 8)
+            {
+                crypt.Helpers.AddToLog(path, "Die angegebene Datei hat zu wenig Zeilen. Es wurden " + alleZeilen.Length + " Zeilen erkannt, wobei mindestens 8 Zeilen erforderlich sind (Zeilen 8 bis x: Datensatz)", 4);
+                return;
+            }
 
             // Auslesen der Attribute
 
@@ -132,6 +136,7 @@ namespace UploaderConsole
             byte[] datei = cr.Encrypt(crypt.Helpers.StringToByte(auftragssatz_str), cert, ref symKey);
             crypt.Helpers.AddToLog(path, "Habe verschlüsselt: " + crypt.Helpers.EncodeTo64(crypt.Helpers.ByteToString(datei)).Substring(0, 10), 0);
             string myPin = crypt.Helpers.EncodeTo64(crypt.Helpers.ByteToString(cr.Encrypt(crypt.Helpers.StringToByte(Passwort), cert, ref symKey)));
+            File.Delete(tempFile);
 
             string message = "" +
                 "<Übermittlung>\r\n" +
@@ -240,6 +245,7 @@ namespace UploaderConsole
             Cryptography cr = new Cryptography();
             string symKey = "";
             string myPin = crypt.Helpers.EncodeTo64(crypt.Helpers.ByteToString(cr.Encrypt(crypt.Helpers.StringToByte(password), cert, ref symKey)));
+            File.Delete(tempFile);
             try
             {
                 int start = fullstring.IndexOf("<Pin>") + 5;
@@ -262,11 +268,20 @@ namespace UploaderConsole
         static void Decrypt(string path, string[] args)
         {
             //entschlüsseln
+            if (args.Length < 3)
+            {
+                crypt.Helpers.AddToLog(path, "Falsche Parameterzahl (3 Parameter erwartet)", 1);
+                return;
+            }
 
             string enc = File.ReadAllText(args[1]);
             string dir = "";
-            if (args[1].Contains(".")) dir = args[1].Substring(0, args[1].IndexOf(".")) + ".txt";
+            //nur der Dateiname wird am ersten Punkt gekürzt, nicht der Ordner
+            int name_start = args[1].LastIndexOfAny(new char[] { '\\', '/' }) + 1;
+            if (args[1].IndexOf(".", name_start) >= 0) dir = args[1].Substring(0, args[1].IndexOf(".", name_start)) + ".txt";
             else dir = args[1] + ".txt";
+            //eine Eingabedatei *.txt nicht überschreiben
+            if (dir.ToLower() == args[1].ToLower()) dir = args[1] + ".txt";
 
             string pw = args[2];
             if (pw.Length != 4) return;
@@ -294,7 +309,10 @@ namespace UploaderConsole
                 String Dec = SReader.ReadToEnd();
                 File.WriteAllText(dir, Dec);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                crypt.Helpers.AddToLog(path, "Beim Entschlüsseln ist ein Fehler aufgetreten (falsche PIN oder beschädigte Daten): " + ex.ToString(), 7);
+            }
         }
         #endregion
     }
