@@ -233,8 +233,8 @@ namespace UploaderConsole
                     password = "1234";
                 }
             }
-            string physical_id = crypt.Helpers.GetXMLStringFromNode(crypt.Helpers.GetXMLStringFromNode(fullstring, "<Logisch>"), "<Betriebsnummer>");
-            string login_id = crypt.Helpers.GetXMLStringFromNode(crypt.Helpers.GetXMLStringFromNode(fullstring, "<Physisch>"), "<Betriebsnummer>");
+            string logical_id = crypt.Helpers.GetXMLStringFromNode(crypt.Helpers.GetXMLStringFromNode(fullstring, "<Logisch>"), "<Betriebsnummer>");
+            string physical_id = crypt.Helpers.GetXMLStringFromNode(crypt.Helpers.GetXMLStringFromNode(fullstring, "<Physisch>"), "<Betriebsnummer>");
             
             crypt.Helpers.AddToLog(path, "Beginne mit krypt. Routinen zur Zeit " + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString(), 0);
             string tempFile = System.IO.Path.GetTempFileName();
