@@ -275,13 +275,13 @@ namespace UploaderConsole
             }
 
             string enc = File.ReadAllText(args[1]);
-            string dir = "";
+            string out_file = "";
             //nur der Dateiname wird am ersten Punkt gekürzt, nicht der Ordner
             int name_start = args[1].LastIndexOfAny(new char[] { '\\', '/' }) + 1;
-            if (args[1].IndexOf(".", name_start) >= 0) dir = args[1].Substring(0, args[1].IndexOf(".", name_start)) + ".txt";
-            else dir = args[1] + ".txt";
+            if (args[1].IndexOf(".", name_start) >= 0) out_file = args[1].Substring(0, args[1].IndexOf(".", name_start)) + ".txt";
+            else out_file = args[1] + ".txt";
             //eine Eingabedatei *.txt nicht überschreiben
-            if (dir.ToLower() == args[1].ToLower()) dir = args[1] + ".txt";
+            if (out_file.ToLower() == args[1].ToLower()) out_file = args[1] + ".txt";
 
             string pw = args[2];
             if (pw.Length != 4) return;
@@ -290,9 +290,9 @@ namespace UploaderConsole
 
             try
             {
-                string cup_string = enc.Substring(enc.IndexOf("---BGNMSG---"));
-                cup_string = cup_string.Substring(0, cup_string.IndexOf("---ENDMSG---"));
-                cup_string = cup_string.Replace("---BGNMSG---", "").Replace("---ENDMSG---", "");
+                string msg_string = enc.Substring(enc.IndexOf("---BGNMSG---"));
+                msg_string = msg_string.Substring(0, msg_string.IndexOf("---ENDMSG---"));
+                msg_string = msg_string.Replace("---BGNMSG---", "").Replace("---ENDMSG---", "");
 
                 System.Security.Cryptography.RijndaelManaged myRijnDael = new System.Security.Cryptography.RijndaelManaged();
 
@@ -301,13 +301,13 @@ namespace UploaderConsole
                 myRijnDael.Key = crypt.Helpers.StringToByte("abcdefghijklmnopqrstuvwxyz12" + pw);
 
                 System.IO.MemoryStream MemStream =
-                new System.IO.MemoryStream(crypt.Helpers.StringToByte(crypt.Helpers.DecodeFrom64(cup_string)), 0, crypt.Helpers.StringToByte(crypt.Helpers.DecodeFrom64(cup_string)).Length);
+                new System.IO.MemoryStream(crypt.Helpers.StringToByte(crypt.Helpers.DecodeFrom64(msg_string)), 0, crypt.Helpers.StringToByte(crypt.Helpers.DecodeFrom64(msg_string)).Length);
                 System.Security.Cryptography.CryptoStream CryptStream =
                    new System.Security.Cryptography.CryptoStream(MemStream, myRijnDael.CreateDecryptor(), System.Security.Cryptography.CryptoStreamMode.Read);
                 System.IO.StreamReader SReader =
                 new System.IO.StreamReader(CryptStream, Encoding.Default);
                 String Dec = SReader.ReadToEnd();
-                File.WriteAllText(dir, Dec);
+                File.WriteAllText(out_file, Dec);
             }
             catch (Exception ex)
             {
